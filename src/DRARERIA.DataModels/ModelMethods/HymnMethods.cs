@@ -1,0 +1,11 @@
+using DRARERIA.DataModels.Models;
+using SQLiteNetExtensions.Extensions;
+using System.Linq.Expressions;
+
+namespace DRARERIA.DataModels.ModelMethods
+{
+    public class HymnMethods: BaseModelMethods<Hymn>
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using DRARERIA.DataModels.Models;
+using SQLiteNetExtensions.Extensions;
+using System.Linq.Expressions;
+
+namespace DRARERIA.DataModels.ModelMethods
+{
+    public class SurveyButtonSettingMethods: BaseModelMethods<SurveyButtonSetting>
+    {
+    }
+}

@@ -1,0 +1,125 @@
+using DRARERIA.DataModels.Models;
+using DRARERIA.RestAPI.CRACRequest;
+using DRARERIA.RestAPI.CRACResponse;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace DRARERIA.ViewModels.Content
+{
+    public class HymnContentViewModel: ViewModels.ObservableObject
+    {
+        #region Properties
+
+        string _currentLyrics = "";
+        public string CurrentLyrics
+        {
+            get {
+                return _currentLyrics;
+            }
+            set {
+                _currentLyrics = value;
+                RaisePropertyChangedEvent("CurrentLyrics");
+            }
+        }
+
+        ObservableCollection<HymnResponse> _hymns;
+        public ObservableCollection<HymnResponse> Hymns
+        {
+            get
+            {
+                if (_hymns == null)
+                {
+                    _hymns = new ObservableCollection<HymnResponse>();
+                    Task.Factory.StartNew(() => PerformHymnRequest());
+                }
+                return _hymns;
+            }
+            set
+            {
+                _hymns = value;
+                RaisePropertyChangedEvent("Hymns");
+            }
+        }
+        #endregion
+
+        #region Helper Functions
+
+        public async Task<List<Hymn>> loadHymnsViewFromDd()
+        {
+            List<Hymn> dbHymns = DRARERIA.Dal.Hymns.GetAllWithChildren();
+            Hymns = new ObservableCollection<HymnResponse>();
+            foreach (Hymn d in dbHymns)
+            {
+                Hymns.Add(new HymnResponse { Title = d.Title, GUID = d.GUID, Lyrics = d.Lyrics });
+            }
+            return dbHymns;
+        }
+
+        public async void PerformHymnRequest()
+        {
+            Session.IsShowingActivityIndicator = true;
+
+            List<Hymn> dbHymns = await loadHymnsViewFromDd();
+
+            if (Session.didSyncHymns)
+            {
+                Session.IsShowingActivityIndicator = false;
+                return;
+            }
+            HymnsRequest dbHymnsGUIDs = new HymnsRequest();
+            dbHymnsGUIDs.GUIDs = dbHymns.Select(d => d.GUID).ToList();
+            HymnGUIDSync rxHymns = await DRARERIA.CRACMethods.HymnsRequest(dbHymnsGUIDs);
+
+            if (rxHymns != null)
+            {
+                foreach (string gd in rxHymns.HymnsToRemove)
+                {
+                    Hymn hr = DRARERIA.Dal.Hymns.GetByGUID(gd);
+                    if (hr != null)
+                    {
+                        Dal.Hymns.Delete(hr);
+                    }
+                }
+                foreach (HymnResponse mr in rxHymns.HymnsToAdd)
+                {
+                    Hymn map = new Hymn();
+                    map.GUID = mr.GUID;
+                    map.Lyrics = mr.Lyrics;
+                    map.Title = mr.Title;
+                    DRARERIA.Dal.Hymns.SaveChanges(map);
+                }
+                Session.didSyncHymns = true;
+                await loadHymnsViewFromDd();
+            }
+
+            Session.IsShowingActivityIndicator = false;
+        }
+
+        public System.Windows.Input.ICommand ShowLyricsCommand
+        {
+            get
+            {
+                return new DelegateCommand(ShowLyrics);
+            }
+        }
+
+        public async void ShowLyrics(object aHymnGUID)
+        {
+            Session.IsShowingActivityIndicator = true;
+
+            HymnResponse aHymn = Hymns.Where(u => u.GUID == (aHymnGUID as string)).FirstOrDefault();
+            CurrentLyrics = aHymn.Lyrics;
+            Session.CurrentSubTitle = aHymn.Title;
+            Session.AddToNavigationStack(() => { CurrentLyrics = ""; Session.CurrentSubTitle = ""; }, 1);
+
+            Session.IsShowingActivityIndicator = false;
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace DRARERIA.ViewModels.Controls.Interfaces
+{
+    public interface IOSTopBarControlInterface
+    {
+        void OrientationChanged();
+    }
+}

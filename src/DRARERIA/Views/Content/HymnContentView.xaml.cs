@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using DRARERIA.ViewModels.Content;
+
+namespace DRARERIA.Views.Content
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HymnContentView : ContentView
+    {
+        public HymnContentView()
+        {
+            InitializeComponent();
+        }
+    }
+}
