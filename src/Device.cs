@@ -24,3 +24,9 @@ public interface IDevice
     double LangAndSurvRowHeight { get; }
     double LangAndSurvFontSize { get; }
 }
+
+public delegate void ModelPagesDelegate();
+
+public class MessagingCenterHander
+{
+}

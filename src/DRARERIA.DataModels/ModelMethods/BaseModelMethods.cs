@@ -3,6 +3,7 @@ using System.Linq;
 using SQLiteNetExtensions.Extensions;
 using System.Linq.Expressions;
 using DRARERIA.DataModels.Models;
+using static DRARERIA.DRARERIA;
 
 namespace DRARERIA.DataModels.ModelMethods
 {

@@ -1,5 +1,5 @@
 using DRARERIA.Converters.Parameters;
-using DRARERIA.Renderers.FAIconLabel;
+using static DRARERIA.Renderers.FAIconLabel;
 using System;
 using System.Globalization;
 using System.Reflection;

@@ -11,6 +11,11 @@ namespace DRARERIA.RestAPI
     {
         private static HttpClient _hClient { get; set; }
 
+        /// <summary>
+        /// The address of the server that all requests go to
+        /// </summary>
+        public string ServerAddress { get; set; } = "https://sync.example/";
+
 
         public CRACMethods()
         {
@@ -121,7 +126,7 @@ namespace DRARERIA.RestAPI
             
             string endPoint = "api/v1/maps";
 
-            string urlEndpoint = new System.Uri(new System.Uri("https://sync.example/"), endPoint).ToString();
+            string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
             var requestObject = await PostAsync<MapGUIDSync, MapsRequest>(request, urlEndpoint);
 
@@ -139,7 +144,7 @@ namespace DRARERIA.RestAPI
         {
             string endPoint = "api/v1/hymns";
 
-            string urlEndpoint = new System.Uri(new System.Uri("https://sync.example/"), endPoint).ToString();
+            string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
             var requestObject = await PostAsync<HymnGUIDSync, HymnsRequest>(request, urlEndpoint);
             return requestObject;
@@ -154,7 +159,7 @@ namespace DRARERIA.RestAPI
         {
             string endPoint = "api/v1/schedules";
 
-            string urlEndpoint = new System.Uri(new System.Uri("https://sync.example/"), endPoint).ToString();
+            string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
             var requestObject = await PostAsync<ScheduleGUIDSync, SchedulesRequest>(request, urlEndpoint);
             return requestObject;
@@ -169,7 +174,7 @@ namespace DRARERIA.RestAPI
         {
             string endPoint = "api/v1/ButtonSettings";
 
-            string urlEndpoint = new System.Uri(new System.Uri("https://sync.example/"), endPoint).ToString();
+            string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
             var requestObject = await PostAsync<ButtonSettingGUIDSync, ButtonSettingsRequest>(request, urlEndpoint);
             return requestObject;
@@ -184,7 +189,7 @@ namespace DRARERIA.RestAPI
         {
             string endPoint = "api/v1/Testing";
 
-            string urlEndpoint = new System.Uri(new System.Uri("https://sync.example/"), endPoint).ToString();
+            string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
             var requestObject = await PostAsync<TestResponse, MapsRequest>(request, urlEndpoint);
             return requestObject;

@@ -1,4 +1,4 @@
-using DRARERIA.Renderers.FAIconLabel;
+using static DRARERIA.Renderers.FAIconLabel;
 using System;
 
 namespace DRARERIA.Converters.Parameters

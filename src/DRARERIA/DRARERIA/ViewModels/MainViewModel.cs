@@ -1,7 +1,6 @@
-using DRARERIA.Dal;
 using DRARERIA.DataModels.Models;
-using DRARERIA.RestAPI.CRACRequest;
-using DRARERIA.RestAPI.CRACResponse;
+using static DRARERIA.RestAPI.CRACRequest;
+using static DRARERIA.RestAPI.CRACResponse;
 using Plugin.Calendars.Abstractions;
 using System;
 using System.Web;

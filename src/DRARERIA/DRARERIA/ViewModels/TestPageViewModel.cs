@@ -1,4 +1,4 @@
-using DRARERIA.RestAPI.CRACResponse;
+using static DRARERIA.RestAPI.CRACResponse;
 using System;
 using System.Threading.Tasks;
 using System.Web;

@@ -1,4 +1,3 @@
-using DRARERIA.Models;
 using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

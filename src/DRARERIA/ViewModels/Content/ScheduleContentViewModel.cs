@@ -1,4 +1,3 @@
-using DRARERIA.CustomCOREExceptions;
 using DRARERIA.DataModels.Models;
 using static DRARERIA.RestAPI.CRACRequest;
 using static DRARERIA.RestAPI.CRACResponse;

@@ -1,7 +1,7 @@
 using DRARERIA.Animations;
 using DRARERIA.DataModels.Models;
-using DRARERIA.RestAPI.CRACRequest;
-using DRARERIA.RestAPI.CRACResponse;
+using static DRARERIA.RestAPI.CRACRequest;
+using static DRARERIA.RestAPI.CRACResponse;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using DRARERIA.DataModels.Models;
-using DRARERIA.RestAPI.CRACRequest;
-using DRARERIA.RestAPI.CRACResponse;
+using static DRARERIA.RestAPI.CRACRequest;
+using static DRARERIA.RestAPI.CRACResponse;
 using System;
 using System.Collections.Generic;
 using System.IO;

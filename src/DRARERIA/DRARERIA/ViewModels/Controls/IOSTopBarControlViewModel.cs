@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace DRARERIA.ViewModels.Controls
 {
-    public class IOSTopBarControlViewModel: ViewModels.ObservableObject, DRARERIA.ViewModels.Controls.Interfaces.IOSTopBarControlInterface
+    public class IOSTopBarControlViewModel: ViewModels.ObservableObject, IOSTopBarControlInterface
     {
         #region Properties
 
