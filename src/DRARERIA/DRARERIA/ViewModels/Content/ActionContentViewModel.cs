@@ -102,13 +102,15 @@ namespace DRARERIA.ViewModels.Content
             }
         }
 
+        bool performedOrPerformingRequest = false;
         string _emailButtonCaption = "";
         public string EmailButtonCaption
         {
             get {
-                if (_emailButtonCaption == "")
+                if (_emailButtonCaption == "" && !performedOrPerformingRequest)
                 {
                     _emailButtonCaption = "";
+                    performedOrPerformingRequest = true;
                     Task.Factory.StartNew(() => PerformRequest());
                 }
                 return _emailButtonCaption;
