@@ -22,6 +22,7 @@ namespace DRARERIA.ViewModels.Content
             get {
                 if (!performedOrPerformingRequest)
                 {
+                    performedOrPerformingRequest = true;
                     Task.Factory.StartNew(() => { PerformMapRequest(); });
                 }
                 return _showMapImage;
@@ -37,6 +38,7 @@ namespace DRARERIA.ViewModels.Content
             get {
                 if (!performedOrPerformingRequest)
                 {
+                    performedOrPerformingRequest = true;
                     Task.Factory.StartNew(() => { PerformMapRequest(); });
                 }
                 return _showMapPDF;
