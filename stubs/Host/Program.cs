@@ -114,7 +114,8 @@ namespace DRARERIA.Host
                 switch (words[0])
                 {
                     case "tap":
-                        Tap(page, rest);
+                        if (!Screen.Tap(page, rest))
+                            Console.WriteLine("nothing visible that takes a tap shows '" + rest + "'");
                         break;
                     case "pinch":
                         Pinch(page, double.Parse(rest, CultureInfo.InvariantCulture));
@@ -146,18 +147,31 @@ namespace DRARERIA.Host
             while (DateTime.UtcNow < until && (DRARERIA.Session.IsShowingActivityIndicator || DateTime.UtcNow - output.LastWrite < TimeSpan.FromMilliseconds(400)));
 
             var lines = new StringBuilder("----\n");
-            foreach (var view in Visible(page))
+            foreach (var view in Screen.Visible(page))
             {
-                var text = Describe(view);
+                var text = Screen.Describe(view);
                 if (string.IsNullOrEmpty(text))
                     continue;
-                var scale = Scale(view);
+                var scale = Screen.Scale(view);
                 lines.Append(text).Append(scale == 1 ? "" : " (scale " + scale.ToString("0.##", CultureInfo.InvariantCulture) + ")").Append('\n');
             }
             Console.Write(lines.Append("> "));
         }
 
-        static IEnumerable<View> Visible(Element element)
+        static void Pinch(Page page, double scale)
+        {
+            var view = Screen.Visible(page).FirstOrDefault(v => v.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
+            var pinch = view?.GestureRecognizers.OfType<PinchGestureRecognizer>().First();
+            pinch?.SendPinch(view, GestureStatus.Started, 1, new Point(0.5, 0.5));
+            pinch?.SendPinch(view, GestureStatus.Running, scale, new Point(0.5, 0.5));
+            pinch?.SendPinch(view, GestureStatus.Completed, 1, new Point(0.5, 0.5));
+        }
+    }
+
+    /// <summary>The page as a person sees it: the visible views in tree order, as text, and taps on them.</summary>
+    public static class Screen
+    {
+        public static IEnumerable<View> Visible(Element element)
         {
             foreach (var child in element.LogicalChildren)
             {
@@ -170,7 +184,7 @@ namespace DRARERIA.Host
             }
         }
 
-        static string Describe(View view)
+        public static string Describe(View view)
         {
             switch (view)
             {
@@ -192,39 +206,25 @@ namespace DRARERIA.Host
             return null;
         }
 
-        static double Scale(Element element)
+        public static double Scale(Element element)
         {
             return element == null ? 1 : ((element as VisualElement)?.Scale ?? 1) * Scale(element.Parent);
         }
 
         /// <summary>Taps the visible view showing the text: the nearest tap recognizer from it upward gets it.</summary>
-        static void Tap(Page page, string text)
+        public static bool Tap(Element page, string text)
         {
             var target = Visible(page).FirstOrDefault(v => Describe(v) == text);
-            if (target == null)
-            {
-                Console.WriteLine("nothing visible shows '" + text + "'");
-                return;
-            }
             for (Element element = target; element != null; element = element.Parent)
             {
                 var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (tap != null)
                 {
                     tap.SendTapped((View)element);
-                    return;
+                    return true;
                 }
             }
-            Console.WriteLine("'" + text + "' takes no tap");
-        }
-
-        static void Pinch(Page page, double scale)
-        {
-            var view = Visible(page).FirstOrDefault(v => v.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
-            var pinch = view?.GestureRecognizers.OfType<PinchGestureRecognizer>().First();
-            pinch?.SendPinch(view, GestureStatus.Started, 1, new Point(0.5, 0.5));
-            pinch?.SendPinch(view, GestureStatus.Running, scale, new Point(0.5, 0.5));
-            pinch?.SendPinch(view, GestureStatus.Completed, 1, new Point(0.5, 0.5));
+            return false;
         }
     }
 }
