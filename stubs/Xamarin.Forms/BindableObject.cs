@@ -64,6 +64,17 @@ namespace Xamarin.Forms
             OnPropertyChanged(name);
         }
 
+        /// <summary>Sets a property that holds a child: the old child leaves the tree, the new one joins it.</summary>
+        internal void SetChild(object value, [CallerMemberName] string name = null)
+        {
+            object old;
+            lock (values)
+                values.TryGetValue(name, out old);
+            Disown(old as BindableObject);
+            Set(value, name);
+            Adopt(value as BindableObject);
+        }
+
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

@@ -150,12 +150,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => Get<View>();
-            set
-            {
-                Disown(Content);
-                Set(value);
-                Adopt(value);
-            }
+            set => SetChild(value);
         }
     }
 
@@ -170,12 +165,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => Get<View>();
-            set
-            {
-                Disown(Content);
-                Set(value);
-                Adopt(value);
-            }
+            set => SetChild(value);
         }
     }
 
@@ -189,12 +179,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => Get<View>();
-            set
-            {
-                Disown(Content);
-                Set(value);
-                Adopt(value);
-            }
+            set => SetChild(value);
         }
     }
 
@@ -255,12 +240,7 @@ namespace Xamarin.Forms
         public View View
         {
             get => Get<View>();
-            set
-            {
-                Disown(View);
-                Set(value);
-                Adopt(value);
-            }
+            set => SetChild(value);
         }
     }
 
@@ -311,12 +291,7 @@ namespace Xamarin.Forms
         public object Footer
         {
             get => Get<object>();
-            set
-            {
-                Disown(Footer as BindableObject);
-                Set(value);
-                Adopt(value as BindableObject);
-            }
+            set => SetChild(value);
         }
 
         void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -362,12 +337,7 @@ namespace Xamarin.Forms
         public Page MainPage
         {
             get => Get<Page>();
-            set
-            {
-                Disown(MainPage);
-                Set(value);
-                Adopt(value);
-            }
+            set => SetChild(value);
         }
 
         protected virtual void OnStart() { }

@@ -42,14 +42,21 @@ namespace DRARERIA.Tests
             Assert.Null(DRARERIA.Dal.Hymns.GetByGUID("hymn-1"));
         }
 
-        [Fact]
-        public void ScheduleListsEachDateOnceInOrderThenItsEventsAndDetails()
+        /// <summary>A fresh install with the sample content, on the schedule's dates.</summary>
+        static Page StartOnSchedule()
         {
             Phone.Install();
             Phone.Serve(Phone.Sample());
             var main = Phone.Start().MainPage;
             Phone.Tap(main, "Schedule");
             Phone.WaitFor(() => Phone.Shown(main).Contains(Day(ChristmasStart)));
+            return main;
+        }
+
+        [Fact]
+        public void ScheduleListsEachDateOnceInOrderThenItsEventsAndDetails()
+        {
+            var main = StartOnSchedule();
             var dates = Phone.Shown(main).Where(t => t.Contains("/2026")).ToList();
             Assert.Equal(new[] { Day(VigilStart), Day(ChristmasStart) }, dates);
 
@@ -79,11 +86,7 @@ namespace DRARERIA.Tests
         [Fact]
         public void CalendarIconAddsTheEventWithAnAlertOnce()
         {
-            Phone.Install();
-            Phone.Serve(Phone.Sample());
-            var main = Phone.Start().MainPage;
-            Phone.Tap(main, "Schedule");
-            Phone.WaitFor(() => Phone.Shown(main).Contains(Day(ChristmasStart)));
+            var main = StartOnSchedule();
             Phone.Tap(main, Day(ChristmasStart));
 
             Phone.Tap(main, "[CalendarAdd]");
