@@ -146,6 +146,7 @@ namespace DRARERIA.Tests
             Assert.Contains("Take the survey", Phone.Shown(main));
             Assert.DoesNotContain("Amazing Grace", Phone.Shown(main));
             Assert.Equal(-90, dots.Rotation);
+            Assert.Contains("[Arrow_Left]", Phone.Shown(main));
             Assert.Single(DRARERIA.Dal.EmailButtonSettings.GetAllWithChildren());
 
             Phone.Tap(main, "Email us");
