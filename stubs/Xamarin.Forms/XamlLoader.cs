@@ -5,6 +5,7 @@
 // the load with its name.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -56,6 +57,8 @@ namespace Xamarin.Forms.Xaml
             { NamedSize.Default, 14 }, { NamedSize.Micro, 10 }, { NamedSize.Small, 12 }, { NamedSize.Medium, 17 }, { NamedSize.Large, 22 }
         };
 
+        static readonly ConcurrentDictionary<Type, XElement> Xamls = new ConcurrentDictionary<Type, XElement>();
+
         readonly Assembly local;
         readonly Dictionary<string, object> names;
         readonly List<object> ancestors;
@@ -69,7 +72,7 @@ namespace Xamarin.Forms.Xaml
 
         internal static void Load(object root, Type type)
         {
-            new XamlLoader(type.Assembly, new Dictionary<string, object>(), new List<object>()).Fill(root, FindXaml(type));
+            new XamlLoader(type.Assembly, new Dictionary<string, object>(), new List<object>()).Fill(root, Xamls.GetOrAdd(type, FindXaml));
         }
 
         static XElement FindXaml(Type type)
