@@ -67,10 +67,7 @@ namespace Xamarin.Forms
         /// <summary>Sets a property that holds a child: the old child leaves the tree, the new one joins it.</summary>
         internal void SetChild(object value, [CallerMemberName] string name = null)
         {
-            object old;
-            lock (values)
-                values.TryGetValue(name, out old);
-            Disown(old as BindableObject);
+            Disown(Get<object>(null, name) as BindableObject);
             Set(value, name);
             Adopt(value as BindableObject);
         }
