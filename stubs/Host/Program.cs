@@ -138,12 +138,15 @@ namespace DRARERIA.Host
             }
         }
 
-        /// <summary>Waits until the app's background work has settled, then writes one line per visible view.</summary>
+        /// <summary>Runs the main thread's queue until the app's work has settled, then writes one line per visible view.</summary>
         static void Show(Page page)
         {
             var until = DateTime.UtcNow.AddSeconds(15);
             do
+            {
+                Xamarin.Forms.Device.RunMainThreadQueue();
                 Thread.Sleep(100);
+            }
             while (DateTime.UtcNow < until && (DRARERIA.Session.IsShowingActivityIndicator || DateTime.UtcNow - output.LastWrite < TimeSpan.FromMilliseconds(400)));
 
             var lines = new StringBuilder("----\n");

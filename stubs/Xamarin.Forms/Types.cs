@@ -1,10 +1,12 @@
 // Stand-in for Xamarin.Forms' value types and services that DRARERIA uses: colours, lengths,
-// animations (the final value is set at once), Device.OpenUri (printed) and DependencyService.
+// animations (the final value is set at once), Device.OpenUri (printed), the main thread's queue
+// (run by the host) and DependencyService.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Xamarin.Forms
@@ -102,6 +104,51 @@ namespace Xamarin.Forms
         public static void OpenUri(Uri uri)
         {
             Console.WriteLine("OpenUri: " + uri.OriginalString);
+        }
+
+        static readonly Queue<Action> mainThreadQueue = new Queue<Action>();
+
+        /// <summary>Queues the action for the main thread: it runs when the host next runs the main thread's queue.</summary>
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            lock (mainThreadQueue)
+                mainThreadQueue.Enqueue(action);
+        }
+
+        /// <summary>
+        /// Stands in for the platform's main loop: the host calls it on its main thread, which runs what was queued,
+        /// in order, with a context that queues each await's continuation back to it.
+        /// </summary>
+        public static void RunMainThreadQueue()
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+            try
+            {
+                while (true)
+                {
+                    Action action;
+                    lock (mainThreadQueue)
+                    {
+                        if (mainThreadQueue.Count == 0)
+                            return;
+                        action = mainThreadQueue.Dequeue();
+                    }
+                    action();
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                BeginInvokeOnMainThread(() => callback(state));
+            }
         }
     }
 

@@ -100,7 +100,7 @@ namespace DRARERIA.Tests
 
         public static readonly byte[] MapBytes = Encoding.ASCII.GetBytes("a map of the hall");
 
-        /// <summary>A start of the app (a new session, so it syncs again), shown on a portrait phone once every sync is done.</summary>
+        /// <summary>A start of the app (a new session, so it syncs again), shown on a portrait phone once every sync is done, each on the main thread.</summary>
         public static App Start()
         {
             SetStatic("_session", null);
@@ -109,7 +109,11 @@ namespace DRARERIA.Tests
             app.SendStart();
             app.MainPage.Layout(new Rectangle(0, 0, 375, 667));
             var session = DRARERIA.Session;
+            var mainThread = Environment.CurrentManagedThreadId;
+            var offMainThread = false;
+            session.PropertyChanged += (sender, e) => offMainThread |= Environment.CurrentManagedThreadId != mainThread;
             WaitFor(() => session.didSyncHymns && session.didSyncSchedules && session.didSyncMaps && session.didSyncButtonSettings);
+            Assert.False(offMainThread, "a sync changed the session off the main thread");
             return app;
         }
 
@@ -121,7 +125,10 @@ namespace DRARERIA.Tests
         public static void WaitFor(Func<bool> condition)
         {
             for (var tries = 0; tries < 100 && !condition(); tries++)
+            {
+                Xamarin.Forms.Device.RunMainThreadQueue();
                 Thread.Sleep(100);
+            }
             Assert.True(condition());
         }
 

@@ -11,13 +11,17 @@ namespace DRARERIA.ViewModels
         #region Properties
 
         string _backImage { get; set; }
+        bool performedOrPerformingRequest = false;
 
         public string BackImage
         {
             get
             {
-                if (string.IsNullOrEmpty(_backImage))
-                    Task.Factory.StartNew(() => PerformRequest());
+                if (string.IsNullOrEmpty(_backImage) && !performedOrPerformingRequest)
+                {
+                    performedOrPerformingRequest = true;
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformRequest);
+                }
 
                 return _backImage;
             }

@@ -39,7 +39,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_schedules == null)
                 {
                     _schedules = new ObservableCollection<ScheduleResponseOverride>();
-                    Task.Factory.StartNew(() => PerformScheduleRequest());
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformScheduleRequest);
                 }
                 return _schedules;
             }

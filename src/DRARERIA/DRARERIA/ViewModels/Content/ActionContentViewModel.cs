@@ -111,7 +111,7 @@ namespace DRARERIA.ViewModels.Content
                 {
                     _emailButtonCaption = "";
                     performedOrPerformingRequest = true;
-                    Task.Factory.StartNew(() => PerformRequest());
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformRequest);
                 }
                 return _emailButtonCaption;
             }

@@ -34,7 +34,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_hymns == null)
                 {
                     _hymns = new ObservableCollection<HymnResponse>();
-                    Task.Factory.StartNew(() => PerformHymnRequest());
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformHymnRequest);
                 }
                 return _hymns;
             }

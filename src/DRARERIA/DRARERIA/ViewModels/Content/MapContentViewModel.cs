@@ -23,7 +23,7 @@ namespace DRARERIA.ViewModels.Content
                 if (!performedOrPerformingRequest)
                 {
                     performedOrPerformingRequest = true;
-                    Task.Factory.StartNew(() => { PerformMapRequest(); });
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformMapRequest);
                 }
                 return _showMapImage;
             }
@@ -39,7 +39,7 @@ namespace DRARERIA.ViewModels.Content
                 if (!performedOrPerformingRequest)
                 {
                     performedOrPerformingRequest = true;
-                    Task.Factory.StartNew(() => { PerformMapRequest(); });
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(PerformMapRequest);
                 }
                 return _showMapPDF;
             }
