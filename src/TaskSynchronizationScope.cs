@@ -34,7 +34,16 @@ namespace DRARERIA
 
                     _currentTask.ContinueWith(t =>
                     {
-                        var nt = task();
+                        Task<T> nt;
+                        try
+                        {
+                            nt = task();
+                        }
+                        catch (Exception ex)
+                        {
+                            taskSource.SetException(ex);
+                            return;
+                        }
 
                         nt.ContinueWith(nt2 =>
                         {

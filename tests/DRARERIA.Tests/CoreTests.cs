@@ -84,6 +84,7 @@ namespace DRARERIA.Tests
 
             var first = scope.RunAsync(async () => { steps.Add("first"); await firstMayEnd.Task; steps.Add("first ended"); return 1; });
             var second = scope.RunAsync(() => { steps.Add("second"); return Task.FromResult("two"); });
+            var failing = scope.RunAsync<int>(() => throw new InvalidOperationException("no task"));
             var third = scope.RunAsync(async () => { await Task.Yield(); steps.Add("third"); });
             await Task.Delay(100);
             Assert.Equal(new[] { "first" }, steps);
@@ -91,7 +92,8 @@ namespace DRARERIA.Tests
             firstMayEnd.SetResult(true);
             Assert.Equal(1, await first);
             Assert.Equal("two", await second);
-            await third;
+            await Assert.ThrowsAsync<InvalidOperationException>(() => failing.WaitAsync(TimeSpan.FromSeconds(5)));
+            await third.WaitAsync(TimeSpan.FromSeconds(5));
             Assert.Equal(new[] { "first", "first ended", "second", "third" }, steps);
         }
     }
