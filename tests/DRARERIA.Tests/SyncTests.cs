@@ -169,6 +169,16 @@ namespace DRARERIA.Tests
             Phone.Tap(main, "[Vertical3Dots]");
             Phone.Tap(main, "[Vertical3Dots]");
             Assert.Equal("ScheduleContentView", DRARERIA.Session.CurrentContentView);
+
+            var content = Phone.Sample();
+            content.SurveyButtons[0].GUID = "survey-2";
+            content.SurveyButtons[0].SurveyURL = "";
+            Phone.Serve(content);
+            main = Phone.Start().MainPage;
+            Phone.Tap(main, "[Vertical3Dots]");
+            var printed = Phone.Output;
+            Phone.Tap(main, "Take the survey");
+            Assert.Equal(printed, Phone.Output);
         }
 
         [Fact]

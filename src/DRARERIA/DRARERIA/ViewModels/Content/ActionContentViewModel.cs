@@ -339,7 +339,8 @@ namespace DRARERIA.ViewModels.Content
             Frame f = startSurveyFrame as Frame;
             FrameAnimations.AnimateActionButtonTapped(f);
 
-            Xamarin.Forms.Device.OpenUri(new Uri(SurveyURL));
+            if (Uri.TryCreate(SurveyURL, UriKind.Absolute, out Uri aURI))
+                Xamarin.Forms.Device.OpenUri(aURI);
         }
 
         #endregion
