@@ -37,6 +37,10 @@ namespace DRARERIA.Tests
             Phone.Tap(main, "[Arrow_Left]");
             Assert.DoesNotContain("How sweet the sound", Phone.Shown(main));
             Assert.Contains("Be Thou My Vision", Phone.Shown(main));
+            var hymns = (HymnContentViewModel)Phone.Descendants(main).OfType<HymnContentView>().Single().BindingContext;
+            hymns.ShowLyricsCommand.Execute("hymn-9");
+            Assert.False(DRARERIA.Session.IsShowingActivityIndicator);
+            Assert.False(DRARERIA.Session.IsShowingBackButton);
 
             var content = Phone.Sample();
             content.Hymns.RemoveAt(0);

@@ -112,6 +112,11 @@ namespace DRARERIA.ViewModels.Content
             Session.IsShowingActivityIndicator = true;
 
             HymnResponse aHymn = Hymns.Where(u => u.GUID == (aHymnGUID as string)).FirstOrDefault();
+            if (aHymn == null)
+            {
+                Session.IsShowingActivityIndicator = false;
+                return;
+            }
             CurrentLyrics = aHymn.Lyrics;
             Session.CurrentSubTitle = aHymn.Title;
             Session.AddToNavigationStack(() => { CurrentLyrics = ""; Session.CurrentSubTitle = ""; }, 1);
