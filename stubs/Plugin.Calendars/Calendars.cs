@@ -42,7 +42,7 @@ namespace Plugin.Calendars
 {
     public static class CrossCalendars
     {
-        public static ICalendars Current { get; } = new MemoryCalendars();
+        public static ICalendars Current { get; set; } = new MemoryCalendars();
 
         class MemoryCalendars : ICalendars
         {

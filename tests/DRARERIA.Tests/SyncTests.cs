@@ -108,6 +108,34 @@ namespace DRARERIA.Tests
             Phone.Tap(main, "[CalendarAdd]");
             Phone.WaitFor(() => Phone.Output.Contains("toast: Event already exists in calendar\n"));
             Assert.Single(CrossCalendars.Current.GetEventsAsync(calendar, ChristmasStart, ChristmasStart.AddMinutes(90)).Result);
+
+            var phoneCalendars = CrossCalendars.Current;
+            var printed = Phone.Output;
+            try
+            {
+                foreach (var denied in new[] { false, true })
+                {
+                    CrossCalendars.Current = new ClosedCalendars { Denied = denied };
+                    Phone.Tap(main, "[CalendarAdd]");
+                }
+            }
+            finally
+            {
+                CrossCalendars.Current = phoneCalendars;
+            }
+            Assert.Equal(printed, Phone.Output);
+        }
+
+        /// <summary>A phone with no calendars, or whose user denied the app its calendars.</summary>
+        class ClosedCalendars : ICalendars
+        {
+            public bool Denied;
+
+            public Task<IList<Calendar>> GetCalendarsAsync() => Denied
+                ? Task.FromException<IList<Calendar>>(new UnauthorizedAccessException())
+                : Task.FromResult<IList<Calendar>>(new List<Calendar>());
+            public Task<IList<CalendarEvent>> GetEventsAsync(Calendar calendar, DateTime start, DateTime end) => throw new NotSupportedException();
+            public Task AddOrUpdateEventAsync(Calendar calendar, CalendarEvent calendarEvent) => throw new NotSupportedException();
         }
 
         [Fact]

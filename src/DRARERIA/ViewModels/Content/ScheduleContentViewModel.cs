@@ -80,9 +80,19 @@ namespace DRARERIA.ViewModels.Content
             string guid = (string)GUID;
             ScheduleResponseOverride selectedItem = SchedulesByDate.First(x => x.GUID == guid);
 
-            var calendars = await CrossCalendars.Current.GetCalendarsAsync();
+            IList<Calendar> calendars;
+            try
+            {
+                calendars = await CrossCalendars.Current.GetCalendarsAsync();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return;
+            }
             List<CalendarEventReminder> calReminders = new List<CalendarEventReminder>();
-            var usingCalendar = calendars[0];
+            var usingCalendar = calendars.FirstOrDefault();
+            if (usingCalendar == null)
+                return;
 
 
 
