@@ -223,11 +223,21 @@ namespace DRARERIA.Tests
             Phone.Start();
 
             var page = new TestPage();
+            var setOn = new List<int>();
+            ((TestPageViewModel)page.BindingContext).PropertyChanged += (sender, e) => setOn.Add(Environment.CurrentManagedThreadId);
 
             var saved = Path.Combine(TestDevice.Documents, "backImage.png");
             Phone.WaitFor(() => Phone.Shown(page).Contains("[image 3 bytes]"));
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
             Assert.Equal(new[] { "[image 3 bytes]", "[entry Name]", "[entry Email]" }, Phone.Shown(page));
+            Assert.Equal(new[] { Environment.CurrentManagedThreadId }, setOn.Distinct());
+
+            content.TestImage = "missing.png";
+            Phone.Serve(content);
+            new TestPage();
+            var until = DateTime.UtcNow.AddSeconds(1);
+            Phone.WaitFor(() => DateTime.UtcNow > until);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
         }
     }
 }

@@ -43,7 +43,7 @@ namespace DRARERIA.RestAPI
         private async Task<TResponse> PostAsync<TResponse, TRequest>(TRequest request, string urlEndpoint, HttpContent data=null) where TResponse : new()
         {
             // Default response
-            TResponse defaultResponse = new TResponse();
+            TResponse defaultResponse = default(TResponse);
 
             if (_hClient == null)
             {
@@ -88,7 +88,7 @@ namespace DRARERIA.RestAPI
         private async Task<TResponse> GetAsync<TResponse>(string urlEndpoint) where TResponse : new()
         {
             // Default response
-            TResponse defaultResponse = new TResponse();
+            TResponse defaultResponse = default(TResponse);
 
             if (_hClient == null)
             {

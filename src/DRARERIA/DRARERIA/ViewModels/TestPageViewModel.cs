@@ -38,6 +38,8 @@ namespace DRARERIA.ViewModels
         public async void PerformRequest()
         {
             TestResponse tr = await DRARERIA.CRACMethods.TestingRequest(new RestAPI.CRACRequest.MapsRequest());
+            if (tr == null)
+                return;
 
             string location = System.IO.Path.Combine(Device.GetDocumentsPath(), "backImage.png");
             Console.WriteLine(location);
