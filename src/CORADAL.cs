@@ -45,6 +45,7 @@ namespace DRARERIA
             if (DBVERSION != version)
             {
                 // destroy the way it was
+                conn.Close();
                 DRARERIA.Device.DeleteFile(path);
                 // setup again
                 conn = new SQLiteConnection(path);

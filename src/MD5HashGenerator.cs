@@ -38,7 +38,7 @@ namespace DRARERIA
         private static string ComputeHash(byte[] objectAsBytes)
         {
             // instance of md5 object
-            MD5 md5 = new MD5CryptoServiceProvider();
+            using MD5 md5 = new MD5CryptoServiceProvider();
             try
             {
                 // Compute the Hash, returns an array of Bytes
