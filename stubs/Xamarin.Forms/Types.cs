@@ -2,6 +2,7 @@
 // animations (the final value is set at once), Device.OpenUri (printed), the main thread's queue
 // (run by the host) and DependencyService.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -106,13 +107,12 @@ namespace Xamarin.Forms
             Console.WriteLine("OpenUri: " + uri.OriginalString);
         }
 
-        static readonly Queue<Action> mainThreadQueue = new Queue<Action>();
+        static readonly ConcurrentQueue<Action> mainThreadQueue = new ConcurrentQueue<Action>();
 
         /// <summary>Queues the action for the main thread: it runs when the host next runs the main thread's queue.</summary>
         public static void BeginInvokeOnMainThread(Action action)
         {
-            lock (mainThreadQueue)
-                mainThreadQueue.Enqueue(action);
+            mainThreadQueue.Enqueue(action);
         }
 
         /// <summary>
@@ -125,17 +125,8 @@ namespace Xamarin.Forms
             SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
             try
             {
-                while (true)
-                {
-                    Action action;
-                    lock (mainThreadQueue)
-                    {
-                        if (mainThreadQueue.Count == 0)
-                            return;
-                        action = mainThreadQueue.Dequeue();
-                    }
+                while (mainThreadQueue.TryDequeue(out var action))
                     action();
-                }
             }
             finally
             {
