@@ -345,7 +345,7 @@ namespace DRARERIA.ViewModels.Content
             return newSchedules;
         }
 
-        public async Task<List<DataModels.Models.Schedule>> loadSchedulesViewFromDd()
+        public async Task<List<DataModels.Models.Schedule>> loadSchedulesViewFromDb()
         {
             List<Schedule> dbSchedules = Dal.Schedules.GetAllWithChildren();
             dbSchedules = CombineAndSortDates(dbSchedules);
@@ -430,7 +430,7 @@ namespace DRARERIA.ViewModels.Content
         {
             Session.IsShowingActivityIndicator = true;
             // load from db 
-            await loadSchedulesViewFromDd();
+            await loadSchedulesViewFromDb();
 
             if (Session.didSyncSchedules)
             {
@@ -475,7 +475,7 @@ namespace DRARERIA.ViewModels.Content
                 var b = Dal.Schedules.GetAllWithChildren();
                 Session.didSyncSchedules = true;
                 // Load the schedules
-                await loadSchedulesViewFromDd();
+                await loadSchedulesViewFromDb();
             }
             Session.IsShowingActivityIndicator = false;
         } // End of PerformScheduleRequest

@@ -23,7 +23,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_emailBody == "")
                 {
                     _emailBody = "";
-                    loadButtonSettingsViewFromDd();
+                    loadButtonSettingsViewFromDb();
                 }
                 return _emailBody;
             }
@@ -41,7 +41,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_emailSubject == "")
                 {
                     _emailSubject = "";
-                    loadButtonSettingsViewFromDd();
+                    loadButtonSettingsViewFromDb();
                 }
                 return _emailSubject;
             }
@@ -58,7 +58,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_emailAddress == "")
                 {
                     _emailAddress = "";
-                    loadButtonSettingsViewFromDd();
+                    loadButtonSettingsViewFromDb();
                 }
                 return _emailAddress;
             }
@@ -75,7 +75,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_phoneNumber == "")
                 {
                     _phoneNumber = "";
-                    loadButtonSettingsViewFromDd();
+                    loadButtonSettingsViewFromDb();
                 }
                 return _phoneNumber;
             }
@@ -92,7 +92,7 @@ namespace DRARERIA.ViewModels.Content
                 if (_surveyURL == "")
                 {
                     _surveyURL = "";
-                    loadButtonSettingsViewFromDd();
+                    loadButtonSettingsViewFromDb();
                 }
                 return _surveyURL;
             }
@@ -158,7 +158,7 @@ namespace DRARERIA.ViewModels.Content
 
         #region Helper Functions
 
-        public async Task<List<ButtonSetting>> loadButtonSettingsViewFromDd()
+        public async Task<List<ButtonSetting>> loadButtonSettingsViewFromDb()
         {
             List<ButtonSetting> dbButtonSettings = Dal.ButtonSettings.GetAllWithChildren();
 
@@ -201,7 +201,7 @@ namespace DRARERIA.ViewModels.Content
                 return;
             }
 
-            List<ButtonSetting> dbButtonSettings = await loadButtonSettingsViewFromDd();
+            List<ButtonSetting> dbButtonSettings = await loadButtonSettingsViewFromDb();
             ButtonSettingsRequest dbButtonSettingsGUIDs = new ButtonSettingsRequest();
             dbButtonSettingsGUIDs.CallButtonSettingGUIDs = dbButtonSettings.SelectMany(d => d.CallButtonSettings, (d, c) => c.GUID).ToList();
             dbButtonSettingsGUIDs.EmailButtonSettingGUIDs = dbButtonSettings.SelectMany(d => d.EmailButtonSettings, (d, c) => c.GUID).ToList();
@@ -286,7 +286,7 @@ namespace DRARERIA.ViewModels.Content
                 DRARERIA.Dal.ButtonSettings.SaveChanges(buttonSettings);
 
                 Session.didSyncButtonSettings = true;
-                await loadButtonSettingsViewFromDd();
+                await loadButtonSettingsViewFromDb();
             }
 
             Session.IsShowingActivityIndicator = false;

@@ -48,7 +48,7 @@ namespace DRARERIA.ViewModels.Content
 
         #region Helper Functions
 
-        public async Task<List<Hymn>> loadHymnsViewFromDd()
+        public async Task<List<Hymn>> loadHymnsViewFromDb()
         {
             List<Hymn> dbHymns = DRARERIA.Dal.Hymns.GetAllWithChildren();
             Hymns = new ObservableCollection<HymnResponse>();
@@ -63,7 +63,7 @@ namespace DRARERIA.ViewModels.Content
         {
             Session.IsShowingActivityIndicator = true;
 
-            List<Hymn> dbHymns = await loadHymnsViewFromDd();
+            List<Hymn> dbHymns = await loadHymnsViewFromDb();
 
             if (Session.didSyncHymns)
             {
@@ -93,7 +93,7 @@ namespace DRARERIA.ViewModels.Content
                     DRARERIA.Dal.Hymns.SaveChanges(map);
                 }
                 Session.didSyncHymns = true;
-                await loadHymnsViewFromDd();
+                await loadHymnsViewFromDb();
             }
 
             Session.IsShowingActivityIndicator = false;

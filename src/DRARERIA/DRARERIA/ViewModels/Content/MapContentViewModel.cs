@@ -101,7 +101,7 @@ namespace DRARERIA.ViewModels.Content
             return fullPath.StartsWith(baseWithSeparator, StringComparison.Ordinal) ? fullPath : null;
         }
 
-        public async Task<List<Map>> loadMapsViewFromDd()
+        public async Task<List<Map>> loadMapsViewFromDb()
         {
             List<Map> dbMaps = DRARERIA.Dal.Maps.GetAllWithChildren();
 
@@ -134,7 +134,7 @@ namespace DRARERIA.ViewModels.Content
 
             performedOrPerformingRequest = true;
 
-            List<Map> dbMaps = await loadMapsViewFromDd();
+            List<Map> dbMaps = await loadMapsViewFromDb();
 
             if (Session.didSyncMaps)
             {
@@ -171,7 +171,7 @@ namespace DRARERIA.ViewModels.Content
                     DRARERIA.Dal.Maps.SaveChanges(map);
                 }
                 Session.didSyncMaps = true;
-                await loadMapsViewFromDd();
+                await loadMapsViewFromDb();
             }
 
             Session.IsShowingActivityIndicator = false;
