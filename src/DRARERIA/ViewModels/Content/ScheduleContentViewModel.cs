@@ -190,9 +190,9 @@ namespace DRARERIA.ViewModels.Content
         public async void ShowDetailss(object aScheduleGUID)
         {
             Session.IsShowingActivityIndicator = true;
-            Schedule dbSchedules = Dal.Schedules.GetByGUID((string)aScheduleGUID);
-            DateTimesToViewString dt = new DateTimesToViewString(dbSchedules.DateTimeStart, dbSchedules.DateTimeEnd);
-            CurrentDetails = dbSchedules.DetailedDescription;
+            Schedule dbSchedule = Dal.Schedules.GetByGUID((string)aScheduleGUID);
+            DateTimesToViewString dt = new DateTimesToViewString(dbSchedule.DateTimeStart, dbSchedule.DateTimeEnd);
+            CurrentDetails = dbSchedule.DetailedDescription;
 
             ShowMainDates = false;
             ShowTimesForDate = true;
@@ -226,8 +226,8 @@ namespace DRARERIA.ViewModels.Content
 
             Session.IsShowingActivityIndicator = true;
 
-            Schedule dbSchedules = Dal.Schedules.GetByGUID((string) aScheduleGUID);
-            DateTimesToViewString dt = new DateTimesToViewString(dbSchedules.DateTimeStart, dbSchedules.DateTimeEnd);
+            Schedule dbSchedule = Dal.Schedules.GetByGUID((string) aScheduleGUID);
+            DateTimesToViewString dt = new DateTimesToViewString(dbSchedule.DateTimeStart, dbSchedule.DateTimeEnd);
 
             DateSelected = dt.dateFormatted;
             Session.CurrentSubTitle = dt.dateFormatted;
@@ -459,16 +459,16 @@ namespace DRARERIA.ViewModels.Content
                 {
                     Console.WriteLine("Getting ready to save a schedule");
                     // Save schedule locally
-                    Schedule Schedule = new Schedule();
-                    Schedule.CalendarEventCreationButtonEnabled = item.CalendarEventCreationButtonEnabled;
-                    Schedule.DateTimeEnd = item.DateTimeEnd;
-                    Schedule.DateTimeStart = item.DateTimeStart;
-                    Schedule.GUID = item.GUID;
-                    Schedule.DetailedDescription = item.DetailedDescription;
-                    Schedule.ShortDescription = item.ShortDescription;
+                    Schedule schedule = new Schedule();
+                    schedule.CalendarEventCreationButtonEnabled = item.CalendarEventCreationButtonEnabled;
+                    schedule.DateTimeEnd = item.DateTimeEnd;
+                    schedule.DateTimeStart = item.DateTimeStart;
+                    schedule.GUID = item.GUID;
+                    schedule.DetailedDescription = item.DetailedDescription;
+                    schedule.ShortDescription = item.ShortDescription;
 
                     Console.WriteLine("about to save a schedule");
-                    Dal.Schedules.SaveChanges(Schedule);
+                    Dal.Schedules.SaveChanges(schedule);
                     Console.WriteLine("supposedly saved schedule");
                 } // End of foreach
 

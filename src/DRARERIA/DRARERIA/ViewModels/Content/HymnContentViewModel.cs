@@ -84,13 +84,13 @@ namespace DRARERIA.ViewModels.Content
                         Dal.Hymns.Delete(hr);
                     }
                 }
-                foreach (HymnResponse mr in rxHymns.HymnsToAdd)
+                foreach (HymnResponse hr in rxHymns.HymnsToAdd)
                 {
-                    Hymn map = new Hymn();
-                    map.GUID = mr.GUID;
-                    map.Lyrics = mr.Lyrics;
-                    map.Title = mr.Title;
-                    DRARERIA.Dal.Hymns.SaveChanges(map);
+                    Hymn hymn = new Hymn();
+                    hymn.GUID = hr.GUID;
+                    hymn.Lyrics = hr.Lyrics;
+                    hymn.Title = hr.Title;
+                    DRARERIA.Dal.Hymns.SaveChanges(hymn);
                 }
                 Session.didSyncHymns = true;
                 await loadHymnsViewFromDb();
