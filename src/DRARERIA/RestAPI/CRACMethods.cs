@@ -24,11 +24,10 @@ namespace DRARERIA.RestAPI
 
         private async Task<bool> CreateNewHttpClient()
         {
-            var clientResult = await Task.Run(() => {
+            return await Task.Run(() => {
                 _hClient = new System.Net.Http.HttpClient();
                 return true;
             });
-            return clientResult;
         }
 
       
@@ -50,7 +49,7 @@ namespace DRARERIA.RestAPI
                 await CreateNewHttpClient();
             }
 
-            var resul = await Task.Run(async () => {
+            return await Task.Run(async () => {
                    try
                 {
                 if (data == null) { 
@@ -73,9 +72,6 @@ namespace DRARERIA.RestAPI
 
                 return defaultResponse;
             });
-
-
-            return resul;
         } // End of PostAsync
 
 
@@ -95,7 +91,7 @@ namespace DRARERIA.RestAPI
                 await CreateNewHttpClient();
             }
 
-            var resul = await Task.Run(async () => {
+            return await Task.Run(async () => {
                 try
                 {
                     HttpResponseMessage response = await _hClient.GetAsync(urlEndpoint);
@@ -112,8 +108,6 @@ namespace DRARERIA.RestAPI
 
                 return defaultResponse;
             });
-
-            return resul;
         } // End of GetAsync
 
         /// <summary>
@@ -128,9 +122,7 @@ namespace DRARERIA.RestAPI
 
             string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
-            var requestObject = await PostAsync<MapGUIDSync, MapsRequest>(request, urlEndpoint);
-
-            return requestObject;
+            return await PostAsync<MapGUIDSync, MapsRequest>(request, urlEndpoint);
 
         } // End of MapsRequest
 
@@ -146,8 +138,7 @@ namespace DRARERIA.RestAPI
 
             string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
-            var requestObject = await PostAsync<HymnGUIDSync, HymnsRequest>(request, urlEndpoint);
-            return requestObject;
+            return await PostAsync<HymnGUIDSync, HymnsRequest>(request, urlEndpoint);
         } // End of HymnsRequest
 
         /// <summary>
@@ -161,8 +152,7 @@ namespace DRARERIA.RestAPI
 
             string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
-            var requestObject = await PostAsync<ScheduleGUIDSync, SchedulesRequest>(request, urlEndpoint);
-            return requestObject;
+            return await PostAsync<ScheduleGUIDSync, SchedulesRequest>(request, urlEndpoint);
         } // End of SchedulesRequest
 
         /// <summary>
@@ -176,8 +166,7 @@ namespace DRARERIA.RestAPI
 
             string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
-            var requestObject = await PostAsync<ButtonSettingGUIDSync, ButtonSettingsRequest>(request, urlEndpoint);
-            return requestObject;
+            return await PostAsync<ButtonSettingGUIDSync, ButtonSettingsRequest>(request, urlEndpoint);
         } // End of ButtonSettingsRequest
         
         /// <summary>
@@ -191,8 +180,7 @@ namespace DRARERIA.RestAPI
 
             string urlEndpoint = new System.Uri(new System.Uri(ServerAddress), endPoint).ToString();
 
-            var requestObject = await PostAsync<TestResponse, MapsRequest>(request, urlEndpoint);
-            return requestObject;
+            return await PostAsync<TestResponse, MapsRequest>(request, urlEndpoint);
         } // End of TestingRequest
     }
 }

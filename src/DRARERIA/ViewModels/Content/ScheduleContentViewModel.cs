@@ -191,7 +191,6 @@ namespace DRARERIA.ViewModels.Content
         {
             Session.IsShowingActivityIndicator = true;
             Schedule dbSchedule = Dal.Schedules.GetByGUID((string)aScheduleGUID);
-            DateTimesToViewString dt = new DateTimesToViewString(dbSchedule.DateTimeStart, dbSchedule.DateTimeEnd);
             CurrentDetails = dbSchedule.DetailedDescription;
 
             ShowMainDates = false;
@@ -472,7 +471,6 @@ namespace DRARERIA.ViewModels.Content
                     Console.WriteLine("supposedly saved schedule");
                 } // End of foreach
 
-                var b = Dal.Schedules.GetAllWithChildren();
                 Session.didSyncSchedules = true;
                 // Load the schedules
                 await loadSchedulesViewFromDb();
